@@ -348,16 +348,16 @@ public class Player : Character {
 				Destroy(tmp, 2);
 				
 				if(hp <= 0){
+					// Stops every coroutine on this object, including HpRecovery and pending
+					// delayed resets, so no regeneration or timers run after death.
+					StopAllCoroutines();
+					
 					fVibration = 1f;
 					StartCoroutine(StaticFunction.DelayAction(1, (StaticFunction.Action)delegate{
 						fVibration = 0; 
 					}));
 					
 					hitable = false;
-					
-					// Stops every coroutine on this object, including HpRecovery and pending
-					// delayed resets, so no regeneration or timers run after death.
-					StopAllCoroutines();
 					
 					anim.Play("Die");
 					

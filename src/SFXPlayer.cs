@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class SFXPlayer : MonoBehaviour {
+	
+	public void Play(){
+		audio.Play();
+	}
+}
