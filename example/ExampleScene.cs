@@ -223,7 +223,7 @@ public static class ExampleScene
 		anim.layerName = layer;
 		anim.rootMotionSpeed = rootMotionSpeed;
 		foreach (string state in states)
-			anim.AddState(state, 1f, state == "Die" || state == "Dead" || state == "Break");
+			anim.AddState(state, state == "Dodge" ? 0.6f : 1f, state == "Die" || state == "Dead" || state == "Break");
 		return anim;
 	}
 

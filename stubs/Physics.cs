@@ -23,7 +23,7 @@ namespace UnityEngine
 	{
 		public float radius = 0.5f;
 		public float height = 2f;
-		const float skin = 0.1f;
+		const float skin = 0.25f;
 
 		internal override Vector3 extents { get { return new Vector3(radius, height / 2, radius); } }
 
