@@ -31,8 +31,7 @@ namespace UnityEngine
 		/// <summary>Clears the scene, the clock, the input and the physics state.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject o in objects) o.destroyed = true;
-			objects.Clear();
+			foreach (GameObject o in objects.ToList()) Remove(o);
 			coroutines.Clear();
 			destroyQueue.Clear();
 			Physics.Reset();
