@@ -60,7 +60,6 @@ namespace UnityEngine
 
 		public void SetTrigger(string name) { if (!triggers.Contains(name)) triggers.Add(name); }
 		public void ResetTrigger(string name) { triggers.Remove(name); }
-		public bool IsTriggerSet(string name) { return triggers.Contains(name); }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
 		{

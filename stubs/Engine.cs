@@ -121,14 +121,33 @@ namespace UnityEngine
 		{
 			MethodInfo method = FindMethod(b.GetType(), message, 0);
 			if (method == null) return;
-			object result = method.Invoke(b, null);
-			if (result is IEnumerator routine) b.StartCoroutine(routine, message);
+			if (Invoke(b, method, null) is IEnumerator routine) b.StartCoroutine(routine, message);
+		}
+
+		/// <summary>As in Unity, an exception in a script is logged and the frame goes on.</summary>
+		internal static object Invoke(MonoBehaviour b, MethodInfo method, object[] arguments)
+		{
+			try { return method.Invoke(b, arguments); }
+			catch (TargetInvocationException e)
+			{
+				Debug.LogError(e.InnerException);
+				return null;
+			}
 		}
 
 		internal static void Resume(Coroutine c)
 		{
 			if (c.stopped) return;
-			if (!c.routine.MoveNext()) { c.stopped = true; return; }
+			try
+			{
+				if (!c.routine.MoveNext()) { c.stopped = true; return; }
+			}
+			catch (Exception e)
+			{
+				Debug.LogError(e);
+				c.stopped = true;
+				return;
+			}
 			c.wakeFrame = frame + 1;
 			c.wakeTime = c.routine.Current is WaitForSeconds wait ? Time.time + wait.seconds : 0;
 		}

@@ -68,8 +68,6 @@ namespace UnityEngine
 		public bool isPlaying { get { return Time.time < endTime; } }
 
 		public void Play() { endTime = Time.time + (clip != null ? clip.length : 0f); }
-
-		public void PlayOneShot(AudioClip one) { clip = one; Play(); }
 	}
 
 	public class AudioListener : Behaviour { }
@@ -81,7 +79,6 @@ namespace UnityEngine
 		public static int GetInt(string key, int defaultValue = 0) { return ints.TryGetValue(key, out int v) ? v : defaultValue; }
 		public static void SetInt(string key, int value) { ints[key] = value; }
 		public static void DeleteKey(string key) { ints.Remove(key); }
-		public static bool HasKey(string key) { return ints.ContainsKey(key); }
 	}
 
 	/// <summary>LoadLevel takes effect at the end of the frame: every object not kept by

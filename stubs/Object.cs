@@ -127,8 +127,7 @@ namespace UnityEngine
 				MethodInfo method = Engine.FindMethod(behaviour.GetType(), methodName, value == null ? 0 : 1);
 				if (method == null) continue;
 				received = true;
-				object result = method.Invoke(behaviour, Engine.Arguments(method, value));
-				if (result is IEnumerator routine) behaviour.StartCoroutine(routine, methodName);
+				if (Engine.Invoke(behaviour, method, Engine.Arguments(method, value)) is IEnumerator routine) behaviour.StartCoroutine(routine, methodName);
 			}
 			if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
 		}
@@ -199,7 +198,6 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-		public string tag { get { return gameObject.tag; } }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public bool CompareTag(string value) { return gameObject.CompareTag(value); }
@@ -236,7 +234,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			return StartCoroutine((IEnumerator)method.Invoke(this, Engine.Arguments(method, value)), methodName);
+			return StartCoroutine((IEnumerator)Engine.Invoke(this, method, Engine.Arguments(method, value)), methodName);
 		}
 
 		internal Coroutine StartCoroutine(IEnumerator routine, string methodName)

@@ -10,7 +10,7 @@ namespace UnityEngine
 	public class Collider : Behaviour
 	{
 		public Vector3 center;
-		public Vector3 size = Vector3.one;
+		public Vector3 size = new Vector3(1, 1, 1);
 		public bool isTrigger;
 
 		internal virtual Vector3 extents { get { return size / 2; } }
@@ -156,7 +156,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in self.gameObject.components.OfType<MonoBehaviour>().ToList())
 			{
 				System.Reflection.MethodInfo m = Engine.FindMethod(b.GetType(), "OnTriggerEnter", 1);
-				if (m != null && b.enabled) m.Invoke(b, new object[] { other });
+				if (m != null && b.enabled) Engine.Invoke(b, m, new object[] { other });
 			}
 		}
 
