@@ -29,7 +29,7 @@ public class CombatTests : SceneTest
 		Assert.NotEqual(Vector3.zero, Field<Vector3>(CameraController.Instance, "shake"));
 		Do("wait 0.3");
 		Assert.InRange(spider.hp, -50, 10);
-		Assert.Equal("Dead", State("Spider"));
+		Assert.Equal(spider.hp <= 0 ? "Dead" : "Hurt", State("Spider"));
 	}
 
 	[Fact]

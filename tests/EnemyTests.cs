@@ -6,6 +6,8 @@ using Xunit;
 /// <summary>Issue 5: the six enemies' decisions, attacks, hits and deaths.</summary>
 public class EnemyTests : SceneTest
 {
+	public static readonly TheoryData<string> Enemies = new TheoryData<string>(ExampleScene.Enemies);
+
 	static Enemy Enemy(string name) { return Get<Enemy>(name); }
 	static float X(string name) { return Find(name).transform.position.x; }
 	static string Put(string name, float dx, float dz) { return FormattableString.Invariant($"put Player {X(name) + dx} 0 {dz}"); }
@@ -17,12 +19,7 @@ public class EnemyTests : SceneTest
 	}
 
 	[Theory]
-	[InlineData("Spider")]
-	[InlineData("BigSpider")]
-	[InlineData("DustDevil")]
-	[InlineData("ForestSkull")]
-	[InlineData("Skull")]
-	[InlineData("Zomkey")]
+	[MemberData(nameof(Enemies))]
 	public void TheDecisionLoopTurnsToThePlayerAndActsOnlyWhileBothLive(string name)
 	{
 		Do(Put(name, -8, -8), "wait 0.1", Restart(name), "wait 1");
@@ -60,12 +57,7 @@ public class EnemyTests : SceneTest
 	}
 
 	[Theory]
-	[InlineData("Spider")]
-	[InlineData("BigSpider")]
-	[InlineData("DustDevil")]
-	[InlineData("ForestSkull")]
-	[InlineData("Skull")]
-	[InlineData("Zomkey")]
+	[MemberData(nameof(Enemies))]
 	public void AHitHurtsTintsAndPushesBackAndTheLastOneKills(string name)
 	{
 		Enemy enemy = Enemy(name);
