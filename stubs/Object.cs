@@ -121,15 +121,21 @@ namespace UnityEngine
 		/// </summary>
 		public void SendMessage(string methodName, object value = null)
 		{
+			if (!Deliver(methodName, value, false)) Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
+		}
+
+		/// <summary>Calls the named method on each (enabled, if asked) MonoBehaviour; false when none has it.</summary>
+		internal bool Deliver(string methodName, object value, bool enabledOnly)
+		{
 			bool received = false;
 			foreach (MonoBehaviour behaviour in components.OfType<MonoBehaviour>().ToList())
 			{
 				MethodInfo method = Engine.FindMethod(behaviour.GetType(), methodName, value == null ? 0 : 1);
-				if (method == null) continue;
+				if (method == null || (enabledOnly && !behaviour.enabled)) continue;
 				received = true;
 				if (Engine.Invoke(behaviour, method, Engine.Arguments(method, value)) is IEnumerator routine) behaviour.StartCoroutine(routine, methodName);
 			}
-			if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
+			return received;
 		}
 
 		/// <summary>

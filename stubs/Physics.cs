@@ -152,12 +152,7 @@ namespace UnityEngine
 
 		static void Enter(Collider self, Collider other)
 		{
-			if (!self.live || !other.live) return;
-			foreach (MonoBehaviour b in self.gameObject.components.OfType<MonoBehaviour>().ToList())
-			{
-				System.Reflection.MethodInfo m = Engine.FindMethod(b.GetType(), "OnTriggerEnter", 1);
-				if (m != null && b.enabled) Engine.Invoke(b, m, new object[] { other });
-			}
+			if (self.live && other.live) self.gameObject.Deliver("OnTriggerEnter", other, true);
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, DefaultRaycastLayers); }
