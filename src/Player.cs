@@ -646,8 +646,8 @@ public class Player : Character {
 			}
 		}
 		
-		if((Input.GetAxis("Horizontal") + Input.GetAxis("6th axis") 
-			+ Input.GetAxis("Vertical") + Input.GetAxis("7th axis")) != 0){
+		if((Input.GetAxis("Horizontal") + Input.GetAxis("6th axis")) != 0
+			|| (Input.GetAxis("Vertical") + Input.GetAxis("7th axis")) != 0){
 			moveDirection = new Vector3(Input.GetAxis("Horizontal") + Input.GetAxis("6th axis"), 0, Input.GetAxis("Vertical") + Input.GetAxis("7th axis"));
 			moveDirection = direction.TransformDirection(moveDirection);
 			targetDirection = new Vector3(moveDirection.x, 0, moveDirection.z);
@@ -1324,8 +1324,8 @@ public class Player : Character {
 	}
 	
 	void DodgeCorrect(){
-		if((Input.GetAxis("Horizontal") + Input.GetAxis("6th axis") 
-			+ Input.GetAxis("Vertical") + Input.GetAxis("7th axis")) != 0){
+		if((Input.GetAxis("Horizontal") + Input.GetAxis("6th axis")) != 0
+			|| (Input.GetAxis("Vertical") + Input.GetAxis("7th axis")) != 0){
 			moveDirection = new Vector3(Input.GetAxis("Horizontal") + Input.GetAxis("6th axis"), 0, Input.GetAxis("Vertical") + Input.GetAxis("7th axis"));
 			moveDirection = direction.TransformDirection(moveDirection);
 			// Lets the stick redirect the dodge at the moment this animation event fires.
