@@ -175,7 +175,8 @@ public class EnemyDustDevil : Enemy {
 		yield return new WaitForSeconds(delayTime);
 		do {
 			// Any distance up to 22 always ends in a dodge (75%) or a 2-4 second wait, then the
-			// loop breaks; a wait reruns MainDetect after 0.5 seconds.
+			// loop breaks; a wait reruns MainDetect after 0.5 seconds
+			// while the player and this enemy live.
 			if(distance <= 22) {
 				int ran = GetRandomValue(1, 100);
 				if(ran >= 1 && ran <= 75) {
@@ -188,7 +189,7 @@ public class EnemyDustDevil : Enemy {
 						// StopAllCoroutines ends the Rotate coroutine started above before
 						// detection restarts.
 						StopAllCoroutines();
-						StartCoroutine("MainDetect", 0.5f);
+						StartMainDetect(0.5f);
 					}));
 				}
 				break;
@@ -203,7 +204,7 @@ public class EnemyDustDevil : Enemy {
 					StartCoroutine("Rotate", 20f);
 					StartCoroutine(StaticFunction.DelayAction(GetRandomValue(2f, 4f), () => {
 						StopAllCoroutines();
-						StartCoroutine("MainDetect", 0.5f);
+						StartMainDetect(0.5f);
 					}));
 				}
 				break;
@@ -218,7 +219,7 @@ public class EnemyDustDevil : Enemy {
 					StartCoroutine("Rotate", 20f);
 					StartCoroutine(StaticFunction.DelayAction(GetRandomValue(2f, 4f), () => {
 						StopAllCoroutines();
-						StartCoroutine("MainDetect", 0.5f);
+						StartMainDetect(0.5f);
 					}));
 				}
 				break;

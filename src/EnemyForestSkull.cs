@@ -233,11 +233,11 @@ public class EnemyForestSkull : Enemy
                     StartCoroutine("Rotate", 20f);
 
                     // The wait ends by stopping the turn and starting MainDetect again with no
-                    // delay.
+                    // delay, while the player and this skull live.
                     StartCoroutine(StaticFunction.DelayAction(GetRandomValue(2f, 4f), () =>
                     {
                         StopAllCoroutines();
-                        StartCoroutine("MainDetect", 0.0f);
+                        StartMainDetect(0.0f);
                     }));
                 }
 
@@ -268,7 +268,7 @@ public class EnemyForestSkull : Enemy
                     StartCoroutine(StaticFunction.DelayAction(GetRandomValue(2f, 4f), () =>
                     {
                         StopAllCoroutines();
-                        StartCoroutine("MainDetect", 0.0f);
+                        StartMainDetect(0.0f);
                     }));
                 }
 
@@ -300,7 +300,7 @@ public class EnemyForestSkull : Enemy
                     StartCoroutine(StaticFunction.DelayAction(GetRandomValue(2f, 4f), () =>
                     {
                         StopAllCoroutines();
-                        StartCoroutine("MainDetect", 0.0f);
+                        StartMainDetect(0.0f);
                     }));
                 }
 

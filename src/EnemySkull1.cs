@@ -204,7 +204,7 @@ public class EnemySkull1 : Enemy
                     StartCoroutine(StaticFunction.DelayAction(GetRandomValue(1.5f, 3.0f), () =>
                     {
                         StopAllCoroutines();
-                        StartCoroutine("MainDetect", 0.0f);
+                        StartMainDetect(0.0f);
                     }));
                 }
 
@@ -243,7 +243,7 @@ public class EnemySkull1 : Enemy
                     StartCoroutine(StaticFunction.DelayAction(GetRandomValue(1.5f, 3.0f), () =>
                     {
                         StopAllCoroutines();
-                        StartCoroutine("MainDetect", 0.0f);
+                        StartMainDetect(0.0f);
                     }));
                 }
 
@@ -277,7 +277,7 @@ public class EnemySkull1 : Enemy
                     StartCoroutine(StaticFunction.DelayAction(GetRandomValue(1.5f, 3.0f), () =>
                     {
                         StopAllCoroutines();
-                        StartCoroutine("MainDetect", 0.0f);
+                        StartMainDetect(0.0f);
                     }));
                 }
 

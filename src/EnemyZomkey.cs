@@ -51,12 +51,13 @@ public class EnemyZomkey : Enemy
                 {
                     // Started by string name so that StopCoroutine("RotateAndAction") or
                     // StopAllCoroutines can end it; the watchdog forces a fresh MainThread after 3
-                    // to 5 seconds even if the angle is never reached.
+                    // to 5 seconds even if the angle is never reached, while the player and this
+                    // enemy live.
                     StartCoroutine("RotateAndAction", "Attack");
                     StartCoroutine(StaticFunction.DelayAction(GetRandomValue(3f, 5f), () =>
                     {
                         StopAllCoroutines();
-                        StartCoroutine("MainThread", 0.3f);
+                        ReStartMainThread(0.3f);
                     }));
                 }
                 yield break;
@@ -78,7 +79,7 @@ public class EnemyZomkey : Enemy
                     StartCoroutine(StaticFunction.DelayAction(GetRandomValue(3f, 5f), () =>
                     {
                         StopAllCoroutines();
-                        StartCoroutine("MainThread", 0.3f);
+                        ReStartMainThread(0.3f);
                     }));
                 }
                 else if (ranAction <= 100 && ranAction >= 81)
@@ -87,7 +88,7 @@ public class EnemyZomkey : Enemy
                     StartCoroutine(StaticFunction.DelayAction(GetRandomValue(3f, 5f), () =>
                     {
                         StopAllCoroutines();
-                        StartCoroutine("MainThread", 0.3f);
+                        ReStartMainThread(0.3f);
                     }));
                 }
                 yield break;
@@ -107,7 +108,7 @@ public class EnemyZomkey : Enemy
                     StartCoroutine(StaticFunction.DelayAction(GetRandomValue(3f, 5f), () =>
                     {
                         StopAllCoroutines();
-                        StartCoroutine("MainThread", 0.3f);
+                        ReStartMainThread(0.3f);
                     }));
                 }
                 else if (ranAction <= 100 && ranAction >= 81)
@@ -118,7 +119,7 @@ public class EnemyZomkey : Enemy
                     StartCoroutine(StaticFunction.DelayAction(GetRandomValue(3f, 5f), () =>
                     {
                         StopAllCoroutines();
-                        StartCoroutine("MainThread", 0.3f);
+                        ReStartMainThread(0.3f);
                     }));
                 }
                 yield break;
@@ -138,7 +139,7 @@ public class EnemyZomkey : Enemy
                     StartCoroutine(StaticFunction.DelayAction(GetRandomValue(3f, 5f), () =>
                     {
                         StopAllCoroutines();
-                        StartCoroutine("MainThread", 0.3f);
+                        ReStartMainThread(0.3f);
                     }));
                 }
                 else if (ranAction <= 100 && ranAction >= 41)
@@ -147,7 +148,7 @@ public class EnemyZomkey : Enemy
                     StartCoroutine(StaticFunction.DelayAction(GetRandomValue(3f, 5f), () =>
                     {
                         StopAllCoroutines();
-                        StartCoroutine("MainThread", 0.3f);
+                        ReStartMainThread(0.3f);
                     }));
                 }
                 yield break;
@@ -220,8 +221,8 @@ public class EnemyZomkey : Enemy
         yield return new WaitForSeconds(duration);
         StopCoroutine("Rotate");
         anim.SetBool("Hover", false);
-        // Hover ends its turn by restarting the decision loop after 0.3 s.
-        StartCoroutine("MainThread", 0.3f);
+        // Hover ends its turn by restarting the decision loop after 0.3 s, while the player lives.
+        ReStartMainThread(0.3f);
     }
 
     IEnumerator CloseAndAction(string action, float targetDistance, float targetAngle)
