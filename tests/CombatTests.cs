@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 3: fire, earth and wind attacks, the ultimates and the breakable boxes.</summary>
+/// <summary>Fire, earth and wind attacks, the ultimates and the breakable boxes.</summary>
 public class CombatTests : SceneTest
 {
 	[Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 6: the cutscene trigger, the clip events and the object kept across levels.</summary>
+/// <summary>The cutscene trigger, the clip events and the object kept across levels.</summary>
 public class CutsceneTests : SceneTest
 {
 	[Fact]

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 5: the six enemies' decisions, attacks, hits and deaths.</summary>
+/// <summary>The six enemies' decisions, attacks, hits and deaths.</summary>
 public class EnemyTests : SceneTest
 {
 	public static readonly TheoryData<string> Enemies = new TheoryData<string>(ExampleScene.Enemies);

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 2: moving, jumping, dodging, the style change, the camera and the cursor.</summary>
+/// <summary>Moving, jumping, dodging, the style change, the camera and the cursor.</summary>
 public class MovementTests : SceneTest
 {
 	[Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using XInputDotNetPure;
 using Xunit;
 
-/// <summary>Issue 4: hits, death and the way back to the menu, regeneration, the record, falling,
+/// <summary>Hits, death and the way back to the menu, regeneration, the record, falling,
 /// sounds and the wake-up.</summary>
 public class PlayerTests : SceneTest
 {
