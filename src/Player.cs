@@ -278,7 +278,7 @@ public class Player : Character {
 		
 		// The bar never drops below 0.26: 0 hp fills 0.26, full hp fills 1.0, and 50 of 100 hp
 		// fills 0.63.
-		GameManager.Instance.playerBlood.fillAmount = ((float)hp / (float)maxHp) * 0.74f + 0.26f;
+		GameManager.Instance.playerBlood.fillAmount = ((float)hp / maxHp) * 0.74f + 0.26f;
 		
 		// Regenerates 2 hp every second until hp reaches 0.
 		StartCoroutine(HpRecovery(1f, 2));
@@ -315,7 +315,7 @@ public class Player : Character {
 			hitable = false;
 			// Gives 0.4 s of invulnerability after each hit, so overlapping enemy attack triggers
 			// count only once.
-			StartCoroutine(StaticFunction.DelayAction(0.4f, (StaticFunction.Action)delegate{
+			StartCoroutine(StaticFunction.DelayAction(0.4f, delegate{
 				hitable = true;
 			}));
 			
@@ -353,7 +353,7 @@ public class Player : Character {
 					StopAllCoroutines();
 					
 					fVibration = 1f;
-					StartCoroutine(StaticFunction.DelayAction(1, (StaticFunction.Action)delegate{
+					StartCoroutine(StaticFunction.DelayAction(1, delegate{
 						fVibration = 0; 
 					}));
 					
@@ -390,13 +390,13 @@ public class Player : Character {
 						if(atk.isHardHit){
 							anim.Play("Hurt_Strike");
 							fVibration = 1f;
-							StartCoroutine(StaticFunction.DelayAction(1, (StaticFunction.Action)delegate{
+							StartCoroutine(StaticFunction.DelayAction(1, delegate{
 								fVibration = 0; 
 							}));
 						}else{
 							anim.Play("Hurt");
 							fVibration = 1f;
-							StartCoroutine(StaticFunction.DelayAction(0.25f, (StaticFunction.Action)delegate{
+							StartCoroutine(StaticFunction.DelayAction(0.25f, delegate{
 								fVibration = 0; 
 							}));
 						}
@@ -421,12 +421,12 @@ public class Player : Character {
 		// Both the damage and regeneration paths pass through this clamp, so hp stays within
 		// 0..maxHp.
 		hp = Mathf.Clamp(hp , 0 , maxHp);
-		GameManager.Instance.playerBlood.fillAmount = ((float)hp / (float)maxHp) * 0.74f + 0.26f;
+		GameManager.Instance.playerBlood.fillAmount = ((float)hp / maxHp) * 0.74f + 0.26f;
 
 		if(hp < maxWarningHp){
 			// The overlay strengthens as hp falls: with maxHp 100 the threshold is 50, so hp 20
 			// gives an alpha of 0.6 and hp 0 gives 1.
-			GameManager.Instance.playerHpWarning.alpha = 1f - (float)hp / (float)maxWarningHp;
+			GameManager.Instance.playerHpWarning.alpha = 1f - (float)hp / maxWarningHp;
 		}else{
 			GameManager.Instance.playerHpWarning.alpha = 0f;
 		}
@@ -517,7 +517,7 @@ public class Player : Character {
 				dodgable = false;
 				// Dodge has a 1 s cooldown, and SetUnhitable makes the player invulnerable for the
 				// first 0.5 s.
-				StartCoroutine(StaticFunction.DelayAction(1, (StaticFunction.Action)delegate{ dodgable = true; }));
+				StartCoroutine(StaticFunction.DelayAction(1, delegate{ dodgable = true; }));
 			}
 		}else if((Input.GetMouseButtonDown(0) || Input.GetButtonDown("joystick button 2")) && !lockButtonTap){
 			// Attack input needs a grounded player and a bound style; lAttack and rAttack stay
@@ -848,7 +848,7 @@ public class Player : Character {
 				
 		// Hides the trails again after 0.35 s, since an ultimate animation event may turn them
 		// back on just after the switch.
-		StartCoroutine(StaticFunction.DelayAction(.35f, (StaticFunction.Action)delegate{
+		StartCoroutine(StaticFunction.DelayAction(.35f, delegate{
 			SetActiveFireUltTrail("False");
 		}));
 		
@@ -1217,7 +1217,7 @@ public class Player : Character {
 	void OnDeadEnd(){
 		// Waits 1.5 s, then shows the death panel and replaces every joystick handler with the
 		// death-screen button check.
-		StartCoroutine(StaticFunction.DelayAction(1.5f, (StaticFunction.Action)delegate{
+		StartCoroutine(StaticFunction.DelayAction(1.5f, delegate{
 			Screen.lockCursor = false;
 			GameManager.Instance.parentPlayerDie.SetActive(true);
 			
