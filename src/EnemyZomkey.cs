@@ -27,7 +27,7 @@ public class EnemyZomkey : Enemy
         if (!isAlive)
         {
             anim.Play("Dead", 0, 0.7f);
-            render.material.SetColor("_MainColor", new Color(1f, 1f, 1f, 1f));
+            render.material.SetColor("_MainColor", orgColor);
             yield break;
         }
         //ダメージ遅延
@@ -62,7 +62,7 @@ public class EnemyZomkey : Enemy
                 }
                 yield break;
             }
-            else if ((distance > 10f & distance <= 20f) && angle < 90f)
+            else if ((distance > 10f && distance <= 20f) && angle < 90f)
             {
                 StopAllCoroutines();
                 SetMove(0f);
@@ -178,7 +178,7 @@ public class EnemyZomkey : Enemy
                 //ダメージ
                 hp -= attackComponent.attackInfo.Damage();
                 //色設定
-                StartCoroutine(SetRender("_MainColor", new Color(1f, 1f, 1f, 1f), new Color(1f, 0.3f, 0.3f, 1f), 0.05f));
+                StartCoroutine(SetRender("_MainColor", orgColor, hurtColor, 0.05f));
                 if (hp <= 0)
                 {
                     // Once dead the body no longer blocks the player's controller.
@@ -269,7 +269,7 @@ public class EnemyZomkey : Enemy
     void ReStartMainThread(float delay)
     {
         // Resets the tint in case a hit flash was cut off mid-way.
-        render.material.SetColor("_MainColor", new Color(1f, 1f, 1f, 1f));
+        render.material.SetColor("_MainColor", orgColor);
         if (!GameManager.Instance.isPlayerDead && isAlive)
         {
             StartCoroutine("MainThread", delay);
@@ -342,7 +342,7 @@ public class EnemyZomkey : Enemy
         //ダメージ
         hp -= info.Damage();
         //色設定
-        StartCoroutine(SetRender("_MainColor", new Color(1f, 1f, 1f, 1f), new Color(1f, 0.3f, 0.3f, 1f), 0.05f));
+        StartCoroutine(SetRender("_MainColor", orgColor, hurtColor, 0.05f));
         if (hp <= 0)
         {
             Physics.IgnoreCollision(controller, Player.Instance.GetPlayerController(), true);
