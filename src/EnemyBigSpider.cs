@@ -19,7 +19,7 @@ public class EnemyBigSpider : Enemy {
 
 			// The hit's Attack component is disposed when this block ends, so each contact applies
 			// its damage once.
-			using (var a = other.GetComponent<Attack>()) {
+			using (var attackComponent = other.GetComponent<Attack>()) {
 
 				// This runs before StopAllCoroutines kills AttackCoroutine, so the hitbox is never
 				// left active after being interrupted.
@@ -32,7 +32,7 @@ public class EnemyBigSpider : Enemy {
 
 				myTransform.forward = GetDirection (myTransform.position, player.position);
 				SetHurtParticle (3.0f);
-				hp -= a.attackInfo.Damage ();
+				hp -= attackComponent.attackInfo.Damage ();
 				StartCoroutine (SetRender ("_MainColor", orgColor, hurtColor, 0.05f));
 
 				if (hp <= 0) {
@@ -50,7 +50,7 @@ public class EnemyBigSpider : Enemy {
 				} else if (!currentState.nameHash.Equals (deadState)) {
 
 					SetMove (0.0f);
-					StartCoroutine (SetRetreat (5, a.attackInfo.retreatDegree));
+					StartCoroutine (SetRetreat (5, attackComponent.attackInfo.retreatDegree));
 					anim.Play ("Hurt", 0, 0);
 				}
 			}

@@ -20,18 +20,17 @@ public class EnemySpider : Enemy
     {
         if( other.CompareTag("PlayerAttack") )
         {
-            // The local attack hides the field; the field is reached through this.attack.
-            using(Attack attack = other.GetComponent<Attack>())
+            using(Attack attackComponent = other.GetComponent<Attack>())
             {
                 // The hitbox goes off before StopAllCoroutines, which stops AttackCoroutine before
                 // it can switch it off.
-                this.attack.SetActive(false);
+                attack.SetActive(false);
                 StopAllCoroutines();
 
                 myTransform.forward = GetDirection(myTransform.position, player.position);
                 SetHurtParticle(3f);
                 
-                hp -= attack.attackInfo.Damage();
+                hp -= attackComponent.attackInfo.Damage();
                 StartCoroutine(SetRender("_MainColor", orgColor, hurtColor, 0.05f));
 
                 if(hp <= 0)
@@ -56,7 +55,7 @@ public class EnemySpider : Enemy
                 else if(!currentState.nameHash.Equals(deadState))
                 {
                     SetMove(0f);
-                    StartCoroutine(SetRetreat(5, attack.attackInfo.retreatDegree));
+                    StartCoroutine(SetRetreat(5, attackComponent.attackInfo.retreatDegree));
                     anim.Play("Hurt", 0 , 0.0f);
                 }
             }  
